@@ -1,4 +1,3 @@
-using TelveLix;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;

@@ -62,7 +62,7 @@ public class EuclideanRhytm : MonoBehaviour {
 	
 	static string _BjorklundIteration(List<string> tmp, int k) {
 		List<string> res = new List<string>();
-		if (k <= 1) {
+		if (tmp.Count - k <= 1) {
 			return MergeSubRhytms(tmp);
 		}
 		var j = 0; var kPrim = k;
@@ -75,7 +75,7 @@ public class EuclideanRhytm : MonoBehaviour {
 		while (kPrim < tmp.Count) {
 			res.Add(tmp[kPrim++]);
 		}
-		return _BjorklundIteration(res, tmp.Count % k);
+		return _BjorklundIteration(res, Mathf.Min(k, tmp.Count - k));
 	}
 	
 	static string DebugTMP(List<string> tmp){

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GoogleAnalyticsHandler;
+using static GoogleAnalyticsHandler;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 

@@ -1,0 +1,6 @@
+public delegate void JumpEventHandler();
+public delegate void ParachuteEventHandler();
+
+public enum AvatarState
+{
+}

@@ -1,0 +1,4 @@
+public enum CameraState
+{
+	JUMP, FOLLOW, STAY
+}

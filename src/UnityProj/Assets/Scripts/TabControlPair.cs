@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public struct TabControlPair
+{
+    public GameObject TabButton;
+    public GameObject TabContainer;
+}
