@@ -7,7 +7,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>A fresh start of the game for each test: the engine, the plug-ins and the scripts' static state; the log is captured.</summary>
+/// <summary>A fresh start of the game for each test (the engine, the plug-ins, the scripts' static state); the log is captured.</summary>
 public abstract class GameTest : IDisposable
 {
 	readonly StringWriter _Log = new StringWriter();
@@ -16,6 +16,7 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Host.Reset();
+		Scene.Press = false;
 		foreach (var type in typeof(ScoreTracker).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
 		{
 			foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
@@ -27,18 +28,58 @@ public abstract class GameTest : IDisposable
 
 	protected string Log { get { return _Log.ToString(); } }
 
-	/// <summary>Sets a serialized field, as a scene file does.</summary>
-	protected static T Set<T>(T target, string field, object value)
+	protected static T Set<T>(T target, string field, object value) { return Scene.Set(target, field, value); }
+
+	protected static object Get(object target, string field)
 	{
 		for (var t = target.GetType(); t != null; t = t.BaseType)
 		{
 			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(target, value); return target; }
+			if (f != null) return f.GetValue(target);
 		}
 		throw new ArgumentException(field);
 	}
 
 	protected static void Frames(int n) { for (var i = 0; i < n; i++) Host.Frame(); }
+
+	/// <summary>Host commands, as typed on its standard input; answers what they printed.</summary>
+	protected static string Play(params string[] commands)
+	{
+		var output = new StringWriter();
+		foreach (var command in commands) Program.Run(command, output);
+		return output.ToString();
+	}
+
+	protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+	protected static GameObject Named(string name) { return Host.SceneObjects.FirstOrDefault(go => go.name == name); }
+	protected static AvatarController Avatar { get { return Find<AvatarController>(); } }
+
+	/// <summary>The game started as the player starts it, the splash faded.</summary>
+	protected static void StartGame()
+	{
+		Program.Start(null);
+		Play("frames 180");
+	}
+
+	protected static void SelectAndLaunch(string animal = "fox")
+	{
+		Play("click Representation_" + animal, "frames 5", "touch 360 700", "drag 360 600", "drag 360 500", "release");
+	}
+
+	/// <summary>Steers by tilt toward a target x each frame until the condition holds; off whatever the avatar rests on.</summary>
+	protected static void Steer(Func<float?> targetX, Func<bool> until, int maxFrames = 1500)
+	{
+		for (var i = 0; i < maxFrames && !until(); i++)
+		{
+			var body = Avatar.GetComponent<Rigidbody2D>();
+			var x = targetX();
+			var tilt = body.velocity.y == 0 && !Find<LandingDetector>().PlayerLanded ? 1f : x.HasValue ? Mathf.Clamp((x.Value - body.position.x) / 5f, -1f, 1f) : 0f;
+			Play("tilt " + tilt.ToString(System.Globalization.CultureInfo.InvariantCulture), "frames 1");
+		}
+		Assert.True(until(), "the condition was not reached");
+	}
+
+	protected static void Land() { Steer(() => 0f, () => Find<LandingDetector>().PlayerLanded); }
 
 	public void Dispose() { Console.SetOut(_Out); }
 }

@@ -283,6 +283,8 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 			AudioListener.volume = 1f;
 			PlayerPrefs.Load(null);
+			FB.Reset();
+			Welsato.Tracking.User = string.Empty;
 		}
 	}
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
 
 	public class WWW
 	{
-		static readonly HttpClient _Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		readonly Task _Request;
 		public string text { get; private set; } = string.Empty;
 		public string error { get; private set; }
@@ -30,7 +29,8 @@ namespace UnityEngine
 			{
 				try
 				{
-					var response = form == null ? await _Client.GetAsync(url) : await _Client.PostAsync(url, new FormUrlEncodedContent(form.Fields));
+					using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+					var response = form == null ? await client.GetAsync(url) : await client.PostAsync(url, new FormUrlEncodedContent(form.Fields));
 					text = await response.Content.ReadAsStringAsync();
 					if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
 				}

@@ -37,8 +37,7 @@ public static class FB
 		if (callback != null) callback(new FBResult("{\"id\":\"1\"}"));
 	}
 
-	/// <summary>Not the SDK's: a fresh start of the plug-in.</summary>
-	public static void Reset() { IsInitialized = IsLoggedIn = CancelLogin = false; }
+	internal static void Reset() { IsInitialized = IsLoggedIn = CancelLogin = false; }
 }
 
 namespace Facebook.MiniJSON
