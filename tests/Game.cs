@@ -15,6 +15,13 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
+		Restart();
+		Console.SetOut(_Log);
+	}
+
+	/// <summary>A new start of the player program.</summary>
+	protected static void Restart()
+	{
 		Host.Reset();
 		Scene.Press = false;
 		foreach (var type in typeof(ScoreTracker).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
@@ -23,7 +30,6 @@ public abstract class GameTest : IDisposable
 				f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 			type.TypeInitializer?.Invoke(null, null);
 		}
-		Console.SetOut(_Log);
 	}
 
 	protected string Log { get { return _Log.ToString(); } }
@@ -66,20 +72,26 @@ public abstract class GameTest : IDisposable
 		Play("click Representation_" + animal, "frames 5", "touch 360 700", "drag 360 600", "drag 360 500", "release");
 	}
 
-	/// <summary>Steers by tilt toward a target x each frame until the condition holds; off whatever the avatar rests on.</summary>
-	protected static void Steer(Func<float?> targetX, Func<bool> until, int maxFrames = 1500)
+	/// <summary>Plays the fall: steers by tilt toward a target x (off whatever the avatar rests on), taps inside bells when asked, until the condition holds.</summary>
+	protected static void Steer(Func<float?> targetX, Func<bool> until, bool tap = false, int maxFrames = 1500)
 	{
 		for (var i = 0; i < maxFrames && !until(); i++)
 		{
 			var body = Avatar.GetComponent<Rigidbody2D>();
 			var x = targetX();
 			var tilt = body.velocity.y == 0 && !Find<LandingDetector>().PlayerLanded ? 1f : x.HasValue ? Mathf.Clamp((x.Value - body.position.x) / 5f, -1f, 1f) : 0f;
-			Play("tilt " + tilt.ToString(System.Globalization.CultureInfo.InvariantCulture), "frames 1");
+			Play("tilt " + tilt.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			Play(tap && InBell() && Input.touchCount == 0 ? "touch 360 300" : Input.touchCount > 0 ? "release" : "frames 1");
 		}
 		Assert.True(until(), "the condition was not reached");
 	}
 
-	protected static void Land() { Steer(() => 0f, () => Find<LandingDetector>().PlayerLanded); }
+	protected static bool InBell()
+	{
+		return Host.SceneObjects.Select(go => go.GetComponent<Checkpoints>()).Any(c => c != null && c.Clickable && c._IsEntered && !c._Checked && Mathf.Abs(c.transform.position.y - Avatar.transform.position.y) < 1.5f);
+	}
+
+	protected static void Land(bool tap = false) { Steer(() => 0f, () => Find<LandingDetector>().PlayerLanded, tap); }
 
 	public void Dispose() { Console.SetOut(_Out); }
 }

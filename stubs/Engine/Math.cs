@@ -123,6 +123,7 @@ namespace UnityEngine
 	{
 		static System.Random _Random = new System.Random();
 		public static void InitState(int seed) { _Random = new System.Random(seed); }
+		internal static void Reset() { _Random = new System.Random(); }
 		public static int Range(int min, int max) { return max <= min ? min : _Random.Next(min, max); }
 		public static float Range(float min, float max) { return min + (float)_Random.NextDouble() * (max - min); }
 		public static float value { get { return (float)_Random.NextDouble(); } }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's 2D physics (Box2D): Unity can't be had here. A plain version: bodies integrated each
-// fixed step, colliders overlapping as boxes, trigger and collision messages to both sides, a dynamic body
-// pushed out of a solid collider, distance joints, a point raycast.
+// fixed step, colliders overlapping as boxes, trigger and collision messages to both sides (a collision's as it
+// starts, before the bodies are stopped), a dynamic body pushed out of a solid collider, distance joints, a point raycast.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -126,13 +126,13 @@ namespace UnityEngine
 						continue;
 					}
 					Vector2 va = ra != null ? ra.velocity : Vector2.zero, vb = rb != null ? rb.velocity : Vector2.zero;
-					var point = PushOut(a, ra, b, rb);
 					if (started)
-						events.Add(() =>
-						{
-							Tell(a, "OnCollisionEnter2D", new Collision2D { collider = b, relativeVelocity = vb - va, contacts = new[] { new ContactPoint2D { point = point } } });
-							Tell(b, "OnCollisionEnter2D", new Collision2D { collider = a, relativeVelocity = va - vb, contacts = new[] { new ContactPoint2D { point = point } } });
-						});
+					{
+						var point = new[] { new ContactPoint2D { point = ContactPoint(a.bounds, b.bounds) } };
+						Tell(a, "OnCollisionEnter2D", new Collision2D { collider = b, relativeVelocity = vb - va, contacts = point });
+						Tell(b, "OnCollisionEnter2D", new Collision2D { collider = a, relativeVelocity = va - vb, contacts = point });
+					}
+					PushOut(a, ra, b, rb);
 				}
 			foreach (var (a, b) in _Contacts.Where(p => !now.Contains(p) && p.Item1.isTrigger | p.Item2.isTrigger && p.Item1 != null && p.Item2 != null).ToList())
 				events.Add(() => { Tell(a, "OnTriggerExit2D", b); Tell(b, "OnTriggerExit2D", a); });
@@ -148,8 +148,13 @@ namespace UnityEngine
 			if (body != null && body.gameObject != collider.gameObject) body.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
 		}
 
-		/// <summary>Moves the dynamic side(s) out of the overlap along the shallower axis and stops them along it; answers the contact point.</summary>
-		static Vector2 PushOut(Collider2D a, Rigidbody2D ra, Collider2D b, Rigidbody2D rb)
+		static Vector2 ContactPoint(Bounds a, Bounds b)
+		{
+			return new Vector2((Mathf.Max(a.min.x, b.min.x) + Mathf.Min(a.max.x, b.max.x)) / 2, (Mathf.Max(a.min.y, b.min.y) + Mathf.Min(a.max.y, b.max.y)) / 2);
+		}
+
+		/// <summary>Moves the dynamic side(s) out of the overlap along the shallower axis and stops them along it (resting on a surface halves the sliding speed).</summary>
+		static void PushOut(Collider2D a, Rigidbody2D ra, Collider2D b, Rigidbody2D rb)
 		{
 			Bounds ba = a.bounds, bb = b.bounds;
 			float dx = Mathf.Min(ba.max.x, bb.max.x) - Mathf.Max(ba.min.x, bb.min.x), dy = Mathf.Min(ba.max.y, bb.max.y) - Mathf.Max(ba.min.y, bb.min.y);
@@ -160,8 +165,6 @@ namespace UnityEngine
 			var share = movesA && movesB ? 0.5f : 1f;
 			if (movesA) Stop(ra, push * share, alongX);
 			if (movesB) Stop(rb, -push * share, alongX);
-			var contact = (Vector2)(ba.center + bb.center) * 0.5f;
-			return alongX ? new Vector2(sign > 0 ? ba.min.x : ba.max.x, contact.y) : new Vector2(contact.x, sign > 0 ? ba.min.y : ba.max.y);
 		}
 
 		static void Stop(Rigidbody2D body, Vector2 push, bool alongX)
@@ -170,6 +173,7 @@ namespace UnityEngine
 			var v = body.velocity;
 			if (alongX && v.x * push.x < 0) v.x = 0;
 			if (!alongX && v.y * push.y < 0) v.y = 0;
+			if (!alongX) v.x *= 0.5f;
 			body.velocity = v;
 		}
 

@@ -275,6 +275,7 @@ namespace UnityEngine
 			World.PendingDestroys.Clear();
 			World.LoadPending = World.FocusPending = World.QuitRequested = false;
 			Physics2D.Reset();
+			Random.Reset();
 			Input._Touches.Clear();
 			Input._Down.Clear();
 			Input._Up.Clear();
