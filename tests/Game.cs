@@ -24,13 +24,13 @@ public abstract class GameTest : IDisposable
 	{
 		Host.Reset();
 		Scene.Press = false;
-		foreach (var type in typeof(ScoreTracker).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
-		{
-			foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
-				f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-			type.TypeInitializer?.Invoke(null, null);
-		}
+		foreach (var (field, value) in Statics) field.SetValue(null, value);
 	}
+
+	/// <summary>The scripts' static fields as a new start of the program has them.</summary>
+	static readonly (FieldInfo, object)[] Statics = typeof(ScoreTracker).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+		.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)).Where(f => !f.IsLiteral && !f.IsInitOnly)
+		.Select(f => (f, f.GetValue(null))).ToArray();
 
 	protected string Log { get { return _Log.ToString(); } }
 
@@ -61,9 +61,9 @@ public abstract class GameTest : IDisposable
 	protected static AvatarController Avatar { get { return Find<AvatarController>(); } }
 
 	/// <summary>The game started as the player starts it, the splash faded.</summary>
-	protected static void StartGame()
+	protected static void StartGame(string prefsFile = null)
 	{
-		Program.Start(null);
+		Program.Start(prefsFile);
 		Play("frames 180");
 	}
 
