@@ -99,10 +99,13 @@ public class MenuJobTests : GameTest
 	}
 
 	[Fact]
-	public void TheBackKeyClosesTheSelectorThenAsksToQuit()
+	public void TheBackKeyClosesSettingsAndTheSelectorThenAsksToQuit()
 	{
 		StartGame();
-		Play("key Escape", "frames 1");
+		Play("click SettingsButton", "key Escape");
+		Assert.False(Named("Settings").activeSelf);
+		Assert.True(Find<AnimalSelectorGUI>().GetComponent<Canvas>().enabled);
+		Play("frames 1", "key Escape", "frames 1");
 		Assert.False(Find<AnimalSelectorGUI>().GetComponent<Canvas>().enabled);
 		Play("key Escape", "frames 1");
 		Assert.Equal(1f, Find<SplashScreenGUI>().GetComponent<CanvasGroup>().alpha);
@@ -112,6 +115,18 @@ public class MenuJobTests : GameTest
 		Assert.DoesNotContain("[QuitDialog]", Play("show"));
 		Play("key Escape", "frames 1", "click YesButton");
 		Assert.True(Host.QuitRequested);
+	}
+
+	[Fact]
+	public void TheBackKeyAfterARoundRestarts()
+	{
+		StartGame();
+		SelectAndLaunch();
+		Land();
+		var avatar = Avatar;
+		Play("key Escape", "frames 40");
+		Assert.True(avatar == null);
+		Assert.False(Avatar.Jumped);
 	}
 
 	[Fact]
@@ -126,7 +141,7 @@ public class MenuJobTests : GameTest
 		Assert.True(avatar == null);
 		Assert.False(Avatar.Jumped);
 		Assert.Same(selector, Find<AnimalSelectorGUI>());
-		Assert.Single(Host.SceneObjects.Where(go => go.GetComponent<AnimalSelectorGUI>() != null));
+		Assert.Single(Host.SceneObjects, go => go.GetComponent<AnimalSelectorGUI>() != null);
 		Assert.True(selector.GetComponent<Canvas>().enabled);
 		var cloak = (Image)Get(selector, "_LoadCloak");
 		Assert.Equal(1f, cloak.color.a);

@@ -48,11 +48,11 @@ public class OnlineJobTests : GameTest
 	}
 
 	[Fact]
-	public void HighscoresAreListedFilteredAutocompletedAndSubmitted()
+	public async System.Threading.Tasks.Task HighscoresAreListedFilteredAutocompletedAndSubmitted()
 	{
 		using (var client = new HttpClient())
 			foreach (var (name, score, animal) in new[] { ("Alice", 900000, "panda"), ("Bob", 400, "fox"), ("Carl", 100, "panda") })
-				client.PostAsync(Server.Value + "/focweb/foc_highscore.php", new FormUrlEncodedContent(new[] { KeyValuePair("Service", "SubmitScore"), KeyValuePair("PlayerName", name), KeyValuePair("PlayerScore", score.ToString()), KeyValuePair("AnimalName", animal) })).Wait();
+				await client.PostAsync(Server.Value + "/focweb/foc_highscore.php", new FormUrlEncodedContent(new[] { KeyValuePair("Service", "SubmitScore"), KeyValuePair("PlayerName", name), KeyValuePair("PlayerScore", score.ToString()), KeyValuePair("AnimalName", animal) }));
 		StartGame();
 		SelectAndLaunch();
 		Land(tap: true);

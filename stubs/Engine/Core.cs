@@ -29,7 +29,6 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)World.Clone(original, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return World.Clone(original, position); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)World.Clone(original, position); }
 		public static void Destroy(Object obj, float t = 0f) { if (obj != null) World.PendingDestroys.Add((obj, Time.time + t)); }
 		public static void DontDestroyOnLoad(Object target) { World.GameObjectOf(target).transform.root.gameObject._keep = true; }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -71,7 +70,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return _activeSelf; } }
 		public bool activeInHierarchy { get { return _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-		public bool CompareTag(string value) { return tag == value; }
 
 		public void SetActive(bool value)
 		{
@@ -136,8 +134,6 @@ namespace UnityEngine
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public void GetComponentsInChildren<T>(List<T> results) { gameObject.GetComponentsInChildren(results); }
@@ -192,7 +188,6 @@ namespace UnityEngine
 			_parent._children.Remove(this);
 			_parent._children.Insert(Mathf.Clamp(index, 0, _parent._children.Count), this);
 		}
-		public int GetSiblingIndex() { return _parent == null ? 0 : _parent._children.IndexOf(this); }
 	}
 
 	public class Behaviour : Component
@@ -220,10 +215,8 @@ namespace UnityEngine
 			return World.StartCoroutine(this, routine, methodName);
 		}
 		public void StopCoroutine(string methodName) { World.Coroutines.ForEach(c => { if (c.Owner == this && c.Name == methodName) c.Done = true; }); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Done = true; }
 		public void StopAllCoroutines() { World.Coroutines.ForEach(c => { if (c.Owner == this) c.Done = true; }); }
 		public void Invoke(string methodName, float time) { World.Invokes.Add((this, methodName, Time.time + time)); }
-		public void CancelInvoke() { World.Invokes.RemoveAll(i => i.Target == this); }
 	}
 
 	public class YieldInstruction { }
@@ -405,7 +398,7 @@ namespace UnityEngine
 					if (c is Behaviour b) ((Behaviour)cc)._enabled = b._enabled;
 					for (var type = c.GetType(); type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType)
 						foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-							if (!(c is MonoBehaviour) || (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+							if (!(c is MonoBehaviour) || (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
 								f.SetValue(cc, CopyValue(f.GetValue(c), map));
 				}
 			var root = ((GameObject)map[source]).transform;

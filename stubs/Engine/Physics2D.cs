@@ -22,12 +22,11 @@ namespace UnityEngine
 	public class Collider2D : Behaviour
 	{
 		public bool isTrigger;
-		public Vector2 offset;
 		public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
 		internal virtual Vector2 LocalSize { get { return Vector2.zero; } }
 		public Bounds bounds
 		{
-			get { return new Bounds(transform.position + Vector3.Scale(transform.lossyScale, offset), Vector3.Scale(transform.lossyScale, LocalSize)); }
+			get { return new Bounds(transform.position, Vector3.Scale(transform.lossyScale, LocalSize)); }
 		}
 	}
 

@@ -13,17 +13,14 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get { return 1f / 60f; } }
 		public static float time { get; internal set; }
 		public static float fixedTime { get; internal set; }
 		public static float fixedDeltaTime { get { return 0.02f; } }
-		public static int frameCount { get; internal set; }
 		public static float timeScale = 1f;
 
 		internal static void BeginFrame()
 		{
-			frameCount++;
-			deltaTime = unscaledDeltaTime * timeScale;
+			deltaTime = timeScale / 60f;
 			time += deltaTime;
 		}
 	}
@@ -33,7 +30,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position, deltaPosition;
 		public TouchPhase phase;
 	}
@@ -54,7 +50,7 @@ namespace UnityEngine
 			_Up = _Down;
 			_Down = new HashSet<KeyCode>();
 			_Touches = _Touches.Where(t => t.phase != TouchPhase.Ended)
-				.Select(t => new Touch { fingerId = t.fingerId, position = t.position, phase = TouchPhase.Stationary }).ToList();
+				.Select(t => new Touch { position = t.position, phase = TouchPhase.Stationary }).ToList();
 		}
 	}
 
@@ -72,7 +68,6 @@ namespace UnityEngine
 
 		public static int GetInt(string key, int defaultValue = 0) { return _Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return _Values.TryGetValue(key, out var v) ? v : defaultValue; }
-		public static bool HasKey(string key) { return _Values.ContainsKey(key); }
 		public static void SetInt(string key, int value) { Set(key, value.ToString()); }
 		public static void SetString(string key, string value) { Set(key, value); }
 
@@ -160,7 +155,6 @@ namespace UnityEngine
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 		public void SetVertexCount(int count) { Array.Resize(ref _Positions, count); }
 		public void SetPosition(int index, Vector3 position) { _Positions[index] = position; }
-		public Vector3 GetPosition(int index) { return _Positions[index]; }
 	}
 
 	public class TrailRenderer : Renderer
@@ -170,7 +164,6 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
 		public float pitch = 1f, volume = 1f;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; }
@@ -219,11 +212,6 @@ namespace UnityEngine
 		public Vector3 ScreenToWorldPoint(Vector3 p)
 		{
 			return transform.position + new Vector3((p.x - Screen.width / 2f) * UnitsPerPixel, (p.y - Screen.height / 2f) * UnitsPerPixel, p.z);
-		}
-		public Vector3 WorldToScreenPoint(Vector3 p)
-		{
-			var d = p - transform.position;
-			return new Vector3(d.x / UnitsPerPixel + Screen.width / 2f, d.y / UnitsPerPixel + Screen.height / 2f, d.z);
 		}
 	}
 

@@ -18,7 +18,6 @@ namespace UnityEngine.Events
 
 		/// <summary>What the editor stores: a target object and a public method's name, with an optional fixed argument.</summary>
 		public void AddPersistentListener(Object target, string methodName, object argument = null) { _Persistent.Add((target, methodName, argument)); }
-		public int GetPersistentEventCount() { return _Persistent.Count; }
 
 		protected void InvokePersistent(object dynamicArgument)
 		{
@@ -53,8 +52,6 @@ namespace UnityEngine.Events
 	{
 		List<UnityAction> _Calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) { _Calls.Add(call); }
-		public void RemoveListener(UnityAction call) { _Calls.Remove(call); }
-		public void RemoveAllListeners() { _Calls.Clear(); }
 		protected override void ClearRuntimeListeners() { _Calls = new List<UnityAction>(); }
 		public void Invoke()
 		{
@@ -67,8 +64,6 @@ namespace UnityEngine.Events
 	{
 		List<UnityAction<T0>> _Calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) { _Calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { _Calls.Remove(call); }
-		public void RemoveAllListeners() { _Calls.Clear(); }
 		protected override void ClearRuntimeListeners() { _Calls = new List<UnityAction<T0>>(); }
 		public void Invoke(T0 arg0)
 		{
@@ -169,7 +164,7 @@ namespace UnityEngine.UI
 		public class ScrollRectEvent : UnityEvent<Vector2> { }
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 		public Vector2 velocity;
-		public bool horizontal = true, vertical = true;
+		public bool vertical = true;
 		public float verticalNormalizedPosition = 1f;
 	}
 
