@@ -463,7 +463,7 @@ namespace UnityEngine
 			Building = true;
 			try { SceneBuilder(); }
 			finally { Building = false; }
-			foreach (var go in Objects.Where(go => !before.Contains(go)).ToList()) if (!go._destroyed) Refresh(go);
+			foreach (var go in Objects.Where(go => !before.Contains(go) && go.transform.parent == null).ToList()) Refresh(go);
 			ProcessDestroys(true);
 			if (!first) foreach (var mb in Behaviours(SceneObjects().Where(go => go.activeInHierarchy))) Send(mb, "OnLevelWasLoaded", 0);
 		}
