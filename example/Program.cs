@@ -35,12 +35,7 @@ public static class Program
 
 	static GameObject InputGate
 	{
-		get { var press = FindActive<PRHandler>(); return press == null ? null : press.PRWindow; }
-	}
-
-	static T FindActive<T>() where T : Component
-	{
-		return Host.SceneObjects.Where(go => go.activeInHierarchy).Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
+		get { var press = UnityEngine.Object.FindObjectOfType<PRHandler>(); return press == null ? null : press.PRWindow; }
 	}
 
 	static bool Visible(Component c)

@@ -36,15 +36,7 @@ public abstract class GameTest : IDisposable
 
 	protected static T Set<T>(T target, string field, object value) { return Scene.Set(target, field, value); }
 
-	protected static object Get(object target, string field)
-	{
-		for (var t = target.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) return f.GetValue(target);
-		}
-		throw new ArgumentException(field);
-	}
+	protected static object Get(object target, string field) { return Scene.Field(target, field).GetValue(target); }
 
 	protected static void Frames(int n) { for (var i = 0; i < n; i++) Host.Frame(); }
 
