@@ -43,6 +43,15 @@ public class MenuJobTests : GameTest
 	}
 
 	[Fact]
+	public void TwoFreeAnimalsEachGetARow()
+	{
+		Program.Start(null);
+		((PlayableAnimalList.Animal[])Get(Find<PlayableAnimalList>(), "_Animals"))[1].Price = 0;
+		Play("frames 180");
+		Assert.Contains("button Representation_owl", Play("show"));
+	}
+
+	[Fact]
 	public void BuyingAnAnimalCostsItsPriceAndTooFewCoinsBuyNothing()
 	{
 		PlayerPrefs.SetInt("Coins", 20);

@@ -69,8 +69,17 @@ public class OnlineJobTests : GameTest
 		Play("click AutoCompleteButton");
 		Assert.Equal("Alice", Named("NameInput").GetComponent<InputField>().text);
 
+		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + FreePort());
 		Play("type NameInput Zed", "click SubmitButton", "frames 3");
+		HttpClient.DefaultProxy = new WebProxy(Server.Value);
+		Play("click SubmitButton", "frames 3");
 		Assert.Contains("Zed," + final, Rows());
+
+		using (var client = new HttpClient())
+			for (var i = 0; i <= 50; i++)
+				await client.PostAsync(Server.Value + "/focweb/foc_highscore.php", new FormUrlEncodedContent(new[] { KeyValuePair("Service", "SubmitScore"), KeyValuePair("PlayerName", "R" + i), KeyValuePair("PlayerScore", (i + 1).ToString()), KeyValuePair("AnimalName", "rabbit") }));
+		Play("click SelectFilterButton", "frames 40", "click AnimalFilterButton(Clone) 3", "frames 3", "click NextPageButton", "frames 3");
+		Assert.Equal("51,R0,1", Rows());
 	}
 
 	[Fact]
@@ -100,21 +109,25 @@ public class OnlineJobTests : GameTest
 	public void AnOtterCoinAccountIsRegisteredRememberedAndGetsThePendingCoin()
 	{
 		var prefs = Path.GetTempFileName();
+		File.WriteAllText(prefs, "Coins=50");
 		StartGame(prefs);
-		Play("click SettingsButton", "click OtterCoinButton", "click RegisterTab", "type RegisterUsername otter@example.com",
+		Play("click SettingsButton", "click OtterCoinButton", "frames 3");
+		Assert.Contains("Webservice Error: unknown account", Log);
+		Play("click CloseCoinWindowButton", "click CloseSettingsButton", "key Home", "click Representation_panda", "frames 3");
+		Assert.Equal(1, PlayerPrefs.GetInt("PendingCoins"));
+
+		Play("click OpenOtterCoinsButton", "click RegisterTab", "type RegisterUsername otter@example.com",
 			"type RegisterPassword secret1", "type RegisterConfirmPassword secret2", "click RegisterSubmitButton", "frames 3");
 		Assert.Contains("Password not matching", Log);
 		Assert.False(Named("AccountInfo").activeSelf);
-		Play("type RegisterConfirmPassword secret1", "click RegisterSubmitButton", "frames 3");
+		Play("type RegisterConfirmPassword secret1", "click RegisterSubmitButton", "frames 5");
 		Assert.True(Play("show").Contains("AccountName: otter@example.com"), Log);
-		Assert.Contains("AccountCoins: 0", Play("show"));
+		Assert.Equal(0, PlayerPrefs.GetInt("PendingCoins"));
 
-		PlayerPrefs.SetInt("Coins", 50);
 		Restart();
 		StartGame(prefs);
 		Assert.Equal("otter@example.com", Named("LoginUserName").GetComponent<InputField>().text);
-		Play("click Representation_panda", "frames 3", "click OpenOtterCoinsButton", "frames 3");
-		Assert.Equal(0, PlayerPrefs.GetInt("PendingCoins"));
+		Play("click SettingsButton", "click OtterCoinButton", "frames 3");
 		Assert.Contains("AccountCoins: 1", Play("show"));
 		File.Delete(prefs);
 	}

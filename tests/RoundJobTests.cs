@@ -118,6 +118,19 @@ public class RoundJobTests : GameTest
 	}
 
 	[Fact]
+	public void ALandingThroughATriggerCountsOnceEvenWithoutAPostGameScreen()
+	{
+		StartGame();
+		SelectAndLaunch();
+		var landing = Find<LandingDetector>();
+		landing.PostGameCanvasRef = null;
+		landing.SendMessage("OnTriggerEnter2D", Avatar.GetComponent<Collider2D>());
+		landing.SendMessage("OnTriggerEnter2D", Avatar.GetComponent<Collider2D>());
+		Assert.True(landing.PlayerLanded);
+		Assert.Single(System.Text.RegularExpressions.Regex.Matches(Log, @"\[Tracking\] event Avatar / Landing"));
+	}
+
+	[Fact]
 	public void ALandingUnderTheParachuteIsSmooth()
 	{
 		StartGame();

@@ -80,6 +80,7 @@ public class RulesTests : GameTest
 	[InlineData(16, 4)]
 	[InlineData(13, 5)]
 	[InlineData(31, 15)]
+	[InlineData(8, 5)]
 	public void BjorklundSpreadsTheHitsEvenly(int length, int hits)
 	{
 		var rhythm = EuclideanRhytm.Bjorklund(length, hits, "X", "O");
@@ -88,6 +89,14 @@ public class RulesTests : GameTest
 		Assert.Equal(hits, beats.Count);
 		var gaps = beats.Select((b, i) => (beats[(i + 1) % hits] - b + length) % length).ToList();
 		Assert.True(gaps.Max() - gaps.Min() <= 1, rhythm);
+		var euclidean = new string(Enumerable.Range(0, length).Select(i => i * hits % length < hits ? 'X' : 'O').ToArray());
+		Assert.Contains(rhythm, euclidean + euclidean);
+	}
+
+	[Fact]
+	public void BjorklundWithNoHitsIsAllRests()
+	{
+		Assert.Equal("OOOOOOOO", EuclideanRhytm.Bjorklund(8, 0, "X", "O"));
 	}
 
 	[Fact]

@@ -126,7 +126,7 @@ public class HighscoreListGUI : MonoBehaviour
 			if (txts[1].text == inp.text)
 			{
 				plrRow.GetComponent<Image>().color = _HighlightedRowColor;
-				float YN = Mathf.Clamp01((float)i / (_LeaderboardHolder.childCount - 1));
+				float YN = Mathf.Clamp01((float)i / Mathf.Max(1, _LeaderboardHolder.childCount - 1));
 				_LeaderboardHolder.GetComponentInParent<ScrollRect>().verticalNormalizedPosition = 1 - YN;
 				HighlightedRow = true;
 			}
@@ -159,8 +159,8 @@ public class HighscoreListGUI : MonoBehaviour
 	{
 		yield return new WaitForEndOfFrame();
 
-		_PrevPageButton.gameObject.SetActive(_HighscoreList.Count > ROW_PER_PAGE);
-		_NextPageButton.gameObject.SetActive(_HighscoreList.Count > ROW_PER_PAGE);
+		_PrevPageButton.gameObject.SetActive(_PlayerRowOffset > 0 || _HighscoreList.Count >= ROW_PER_PAGE);
+		_NextPageButton.gameObject.SetActive(_PlayerRowOffset > 0 || _HighscoreList.Count >= ROW_PER_PAGE);
 
 		if (_LeaderboardHolder.childCount == 0)
 		{
@@ -182,7 +182,7 @@ public class HighscoreListGUI : MonoBehaviour
 		}
 
 		_PrevPageButton.interactable = _PlayerRowOffset > 0;
-		_NextPageButton.interactable = _PlayerRowOffset + ROW_PER_PAGE < _HighscoreList.Count;
+		_NextPageButton.interactable = _HighscoreList.Count >= ROW_PER_PAGE;
 		InputField inp = GetComponentInChildren<InputField>();
 
 		if (inp == null || string.IsNullOrEmpty(inp.text) || !HighlightSelectedPlayerRow())
@@ -191,7 +191,7 @@ public class HighscoreListGUI : MonoBehaviour
 		}
 	}
 
-	IEnumerator SubmitScore()
+	IEnumerator SubmitScore(int PreviousScore)
 	{
 		WWWForm form = new WWWForm();
 		form.AddField("Service", "SubmitScore");
@@ -201,6 +201,14 @@ public class HighscoreListGUI : MonoBehaviour
 
 		WWW www = new WWW("http://highscores.example/focweb/foc_highscore.php", form);
 		yield return www;
+
+		if (!string.IsNullOrEmpty(www.error))
+		{
+			_AlreadySubmitted = false;
+			_SubmitButton.interactable = true;
+			PlayerPrefs.SetInt(_LastName + PlayerPrefs.GetString("LastAvatar") + "Score", PreviousScore);
+		}
+
 		StartCoroutine(GetPlayerList(AnimalFilterGUI.LastFilter));
 	}
 
@@ -219,7 +227,7 @@ public class HighscoreListGUI : MonoBehaviour
 		WWW www = new WWW("http://highscores.example/focweb/foc_highscore.php", form);
 		yield return www;
 
-		if (!string.IsNullOrEmpty(www.error) && www.error.ToLower().Contains("host"))
+		if (!string.IsNullOrEmpty(www.error))
 		{
 			RectTransform holderSibling = _LeaderboardHolder.parent.GetChild(1) as RectTransform;
 			holderSibling.GetComponent<Text>().text = "No internet connection.";
@@ -327,7 +335,7 @@ public class HighscoreListGUI : MonoBehaviour
 			{
 				_AlreadySubmitted = true;
 				PlayerPrefs.SetInt(_LastName + PlayerPrefs.GetString("LastAvatar") + "Score", CurrentScore);
-				StartCoroutine(SubmitScore());
+				StartCoroutine(SubmitScore(HighScore));
 			}
 
 			Welsato.Tracking.SendEvent("Highscore", "Submit");
@@ -391,7 +399,7 @@ public class HighscoreListGUI : MonoBehaviour
 		_PlayerRowOffset += ROW_PER_PAGE;
 		_PrevPageButton.interactable = _PlayerRowOffset > 0;
 		_NextPageButton.interactable = _PlayerRowOffset + ROW_PER_PAGE < _HighscoreList.Count;
-		StartCoroutine(GetPlayerList());
+		StartCoroutine(GetPlayerList(AnimalFilterGUI.LastFilter));
 	}
 
 	public void OnPrevPageButtonPressed()
@@ -399,7 +407,7 @@ public class HighscoreListGUI : MonoBehaviour
 		_PlayerRowOffset -= ROW_PER_PAGE;
 		_PrevPageButton.interactable = _PlayerRowOffset > 0;
 		_NextPageButton.interactable = _PlayerRowOffset + ROW_PER_PAGE < _HighscoreList.Count;
-		StartCoroutine(GetPlayerList());
+		StartCoroutine(GetPlayerList(AnimalFilterGUI.LastFilter));
 	}
 
 	public void OnGooglePlayButtonPressed()

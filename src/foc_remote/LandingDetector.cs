@@ -28,6 +28,7 @@ public class LandingDetector : MonoBehaviour
 	{
 		if (_Active && coll.tag == "Player")
 		{
+			_Active = false;
 			Rigidbody2D rb2d = coll.gameObject.GetComponent<Rigidbody2D>();
 
 			if (rb2d != null)
@@ -36,7 +37,11 @@ public class LandingDetector : MonoBehaviour
 				_ScoreTracker.AddSpecialPoints((rb2d.velocity.magnitude < SoftLandingVelocity ? 1 : -1) * _ScoreTracker.CurrentScore * IDVal, rb2d.velocity.magnitude < SoftLandingVelocity ? "Smooth :)" : "Ouch :(");
 			}
 
-			PostGameCanvasRef.SetActive(true);
+			if (PostGameCanvasRef != null)
+			{
+				PostGameCanvasRef.SetActive(true);
+			}
+
 			PlayerLanded = true;
 			Welsato.Tracking.SendEvent("Avatar", "Landing");
 			GoogleAnalyticsHandler.GoogleAnalytics.LogEvent(new EventHitBuilder().

@@ -121,8 +121,15 @@ namespace UnityEngine
 	public class AudioClip : Object { }
 	public class RuntimeAnimatorController : Object { }
 
+	public class Shader : Object
+	{
+		public static Shader Find(string name) { return new Shader { name = name }; }
+	}
+
 	public class Material : Object
 	{
+		internal Material() { }
+		public Material(Shader shader) { }
 		readonly Dictionary<string, Color> _Colors = new Dictionary<string, Color>();
 		public void SetColor(string propertyName, Color color) { _Colors[propertyName] = color; }
 		public Color GetColor(string propertyName) { return _Colors.TryGetValue(propertyName, out var c) ? c : Color.white; }

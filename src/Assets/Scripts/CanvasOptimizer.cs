@@ -26,7 +26,7 @@ public class CanvasOptimizer : MonoBehaviour {
 				nullObject = gObj;
 			}
 		}
-		if(nullObject != null) {
+		if(!ReferenceEquals(nullObject, null)) {
 			subjects.Remove(nullObject);
 		}
 	}

@@ -31,11 +31,11 @@ public class DecorGenerator : MonoBehaviour {
 	IEnumerator Start () {
 		yield return new WaitForSeconds(0.2f);
 		
-		GenerateDecoration();
-		
 		if(LevelGeneratorRef == null) {
 			LevelGeneratorRef = FindObjectOfType<LevelGenerator>();
 		}
+		
+		GenerateDecoration();
 		
 		Camera.main.backgroundColor = this.AmbientColor;
 	}

@@ -9,7 +9,7 @@ public class EuclideanRhytm : MonoBehaviour {
 	}
 	
 	public static int RhythmBinary(int m, int k){
-		if(k == 0) return k;
+		if(k == 0) return m;
 		return RhythmBinary(k, m%k);
 	}
 	
@@ -57,12 +57,12 @@ public class EuclideanRhytm : MonoBehaviour {
 		while (k < length) {
 			res.Add(tmp[k++]);
 		}
-		return _BjorklundIteration(res, hits);
+		return _BjorklundIteration(res, Mathf.Min(hits, length - hits));
 	}
 	
 	static string _BjorklundIteration(List<string> tmp, int k) {
 		List<string> res = new List<string>();
-		if (tmp.Count - k <= 1) {
+		if (k == 0 || tmp.Count - k <= 1) {
 			return MergeSubRhytms(tmp);
 		}
 		var j = 0; var kPrim = k;

@@ -47,6 +47,7 @@ public class OtterCoinHandler : MonoBehaviour {
         }
 
         //Debug to add coin//
+#if UNITY_EDITOR
         if (Input.GetKeyUp(KeyCode.Home))
         {
             var handler = FindObjectOfType<OtterCoinHandler>();
@@ -58,6 +59,7 @@ public class OtterCoinHandler : MonoBehaviour {
                 print("Add coin");
             }
         }
+#endif
 
     }
 
@@ -162,6 +164,7 @@ public class OtterCoinHandler : MonoBehaviour {
             throw new System.Exception("Unable to add coin");
         }
 
+        ParseWebserviceResult(serviceCall.text);
         print("CoinAdded");
 
         PlayerPrefs.SetInt("PendingCoins", 0);
@@ -235,8 +238,9 @@ public class OtterCoinHandler : MonoBehaviour {
                           .SetEventCategory("OtterCoin")
                           .SetEventAction("GetAccountInfo"));
         }
-        catch
+        catch (System.Exception e)
         {
+            print(e.Message);
         }
 
 

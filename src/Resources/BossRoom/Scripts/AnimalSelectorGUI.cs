@@ -250,15 +250,15 @@ public class AnimalSelectorGUI : MonoBehaviour
 			PlayableAnimalList al = FindObjectOfType<PlayableAnimalList>();
 			string[] AnimalNames = al.GetAnimalNames();
 			
-			SortedList<int, PlayableAnimalList.Animal> AnimalsSortedByPrice = new SortedList<int, PlayableAnimalList.Animal>();
+			SortedList<(int Price, int Index), PlayableAnimalList.Animal> AnimalsSortedByPrice = new SortedList<(int Price, int Index), PlayableAnimalList.Animal>();
 			for (int i = 0; i < AnimalNames.Length; i++)
 			{
 				PlayableAnimalList.Animal a = al.GetAnimalByName(AnimalNames[i]);
-				AnimalsSortedByPrice.Add(a.Price, a);
+				AnimalsSortedByPrice.Add((a.Price, i), a);
 			}
 			
 			int k = 0;
-			foreach (KeyValuePair<int, PlayableAnimalList.Animal> a in AnimalsSortedByPrice)
+			foreach (KeyValuePair<(int Price, int Index), PlayableAnimalList.Animal> a in AnimalsSortedByPrice)
 			{
 				CreateButtonForIndex(a.Value, k, k * Screen.width / 4);
 				k++;

@@ -159,7 +159,7 @@ public class StartSlingshot : MonoBehaviour
                 if (Input.touchCount < 1 && _PositionSet)
                 {
                     Vector3 DeltaTravel = (AvatarRef.transform.position - _OriginalPosition);
-                    AvatarRef.Jump(DeltaTravel * -200.0f * DeltaTravel.magnitude / MaximumDistance);
+                    AvatarRef.Jump(DeltaTravel * SlingshotPower * DeltaTravel.magnitude / MaximumDistance);
                     SetCable(false);
                     print("[SLINGSHOT] Touch broken");
                     AudioSource source = GetComponent<AudioSource>();
