@@ -122,6 +122,7 @@ public class OnlineJobTests : GameTest
 		Assert.False(Named("AccountInfo").activeSelf);
 		Play("type RegisterConfirmPassword secret1", "click RegisterSubmitButton", "frames 5");
 		Assert.True(Play("show").Contains("AccountName: otter@example.com"), Log);
+		Assert.Contains("AccountCoins: 0", Play("show"));
 		Assert.Equal(0, PlayerPrefs.GetInt("PendingCoins"));
 
 		Restart();
