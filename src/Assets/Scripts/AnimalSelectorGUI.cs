@@ -280,7 +280,7 @@ public class AnimalSelectorGUI : MonoBehaviour
 	
 	GameObject CreateButtonForIndex(PlayableAnimalList.Animal Animal, int Index, float Offset)
 	{
-		GameObject go = Instantiate(_AnimalRepresentationPrefab) as GameObject;
+		GameObject go = Instantiate(_AnimalRepresentationPrefab);
 		go.name = "Representation_" + Animal.Name;
 		AnimalRepresentationGUI gui = go.GetComponent<AnimalRepresentationGUI>();
 		gui.InitAnimalRepresentation(Animal, _SettingsUI);

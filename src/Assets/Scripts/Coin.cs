@@ -30,7 +30,7 @@ public class Coin : MonoBehaviour {
 	void OnTriggerEnter2D(Collider2D coll) {
 		if(_ScoreTracker != null && coll.gameObject.tag == "Player" && _Enabled) {
 			_Enabled = false;
-			var teamSpirit = FindObjectOfType<CoinOwner>() as CoinOwner;
+			var teamSpirit = FindObjectOfType<CoinOwner>();
 			if(teamSpirit != null) {
 				teamSpirit.SendMessage("OnCoinCollected", SendMessageOptions.DontRequireReceiver);
 			}

@@ -50,7 +50,7 @@ public class DecorGenerator : MonoBehaviour {
 			for (int y = -50; y < DecorHeight; y += Random.Range(4, 12)) {	
 				var decor = (y < -25 && Random.Range(0.0f, 1.0f) < EasterEggChance) ?  this.EasterEgg : GetRandomDecor();
 		
-				var newDecor = (GameObject)Instantiate(decor);
+				var newDecor = Instantiate(decor);
 				newDecor.transform.position = new Vector3(Random.Range(1, 5) * 10 - 25, y * -8.91f, 200);
 				float scale = newDecor.transform.localScale.x * Random.Range(0.8f, 2.3f);
 				newDecor.transform.localScale = Vector3.one * scale;

@@ -11,8 +11,8 @@ public class EscapeKeyHandler : MonoBehaviour {
 	void Update () {
 		if(Input.GetKeyDown(KeyCode.Escape)) {
 		
-			var splash = FindObjectOfType<SplashScreenGUI>() as SplashScreenGUI;
-			var settings = FindObjectOfType<SettingsUI>() as SettingsUI;
+			var splash = FindObjectOfType<SplashScreenGUI>();
+			var settings = FindObjectOfType<SettingsUI>();
 			var credits = GameObject.Find("Credits");
 			var animalSelector = FindObjectOfType<AnimalSelectorGUI>();
 			CanvasGroup splashAlpha = null;
@@ -39,7 +39,7 @@ public class EscapeKeyHandler : MonoBehaviour {
 					
 					splashAlpha.GetComponentInChildren<Animator>().enabled = true;
 				} else {
-					var canvas = GetComponent<Canvas>() as Canvas;
+					var canvas = GetComponent<Canvas>();
 					if(canvas.enabled) {
 						OnEscapePressed();
 					} else {

@@ -24,7 +24,7 @@ public class GameControlGUI : MonoBehaviour {
 	}
 	
 	public void OnPlayerLanded() {
-		var finalScore = transform.GetChild(3).GetComponent<Text>() as Text;
+		var finalScore = transform.GetChild(3).GetComponent<Text>();
         finalScore.text = _ScoreTrackerRef.GetFormattedScoreString();
 	}
 	

@@ -41,7 +41,7 @@ public class LevelGenerator : MonoBehaviour
         int Base = Random.Range(8, 32);
         int Second = Random.Range(Base / 4, Base / 2 + 1);
         print("Base: " + Base + "," + Second);
-        _Rythm = EuclideanRhytm.Bjorklund(Base, Second, "X", "O").ToString();
+        _Rythm = EuclideanRhytm.Bjorklund(Base, Second, "X", "O");
         print("Rhytm (" + Base + "," + Second + "): " + _Rythm);
 
         int beatIndex = 0;
@@ -119,7 +119,7 @@ public class LevelGenerator : MonoBehaviour
             {
                 GameObject block = BasicBlock[Random.Range(0, BasicBlock.Count)];
 
-                GameObject block_g = (Instantiate(block, new Vector3(r * 10, NextLoc * -10, 0), Quaternion.identity) as GameObject);
+                GameObject block_g = Instantiate(block, new Vector3(r * 10, NextLoc * -10, 0), Quaternion.identity) as GameObject;
                 block_g.transform.SetParent(ObstacleHolder);
             }
 

@@ -138,7 +138,7 @@ public class SettingsUI : MonoBehaviour
             GameObject PrefCanvas = GameObject.Find("CreditsGUI");
             if (PrefCanvas == null)
             {
-                PrefCanvas = Instantiate (CreditsCanvas) as GameObject;
+                PrefCanvas = Instantiate (CreditsCanvas);
                 PrefCanvas.name = "CreditsGUI";
             }
             else
@@ -216,7 +216,7 @@ public class SettingsUI : MonoBehaviour
         if(FindObjectOfType<HighscoreListGUI>() == null)
         {
             // Create window instance
-            HighscoreListGUI HighscoreWindow = Instantiate(HighscoreWindowPrefab) as HighscoreListGUI;
+            HighscoreListGUI HighscoreWindow = Instantiate(HighscoreWindowPrefab);
             // Initialize the window
             HighscoreWindow.InitializeWindow();
             // Disable Settings Window

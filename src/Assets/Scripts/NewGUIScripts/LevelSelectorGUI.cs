@@ -43,7 +43,7 @@ public class LevelSelectorGUI : MonoBehaviour {
     }
 
     private GameObject CreateButtonForIndex(PlayableLevelList.Level Level, int Index, float Offset){
-        var animalInstance = (LevelRepresentationGUI)Instantiate(_LevelRepresentationPrefab);
+        var animalInstance = Instantiate(_LevelRepresentationPrefab);
         animalInstance.name="Representation_"+Level.Name;
         animalInstance.InitLevelRepresentation(Level);
         animalInstance.transform.SetParent(_ClientArea, false);

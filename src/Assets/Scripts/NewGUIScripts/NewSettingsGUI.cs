@@ -13,7 +13,7 @@ public class NewSettingsGUI : MonoBehaviour {
 
         for (int i = 2; i < 90; i += 20)
         {
-            var createdButton = (Button)Instantiate(firstButton);
+            var createdButton = Instantiate(firstButton);
             createdButton.transform.SetParent(transform, false);
             createdButton.transform.position = new Vector3(Screen.width- Mathf.Cos(i * Mathf.Deg2Rad) * radius, Mathf.Sin(i * Mathf.Deg2Rad) * radius);
         }
