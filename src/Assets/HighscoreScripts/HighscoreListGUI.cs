@@ -126,8 +126,8 @@ public class HighscoreListGUI : MonoBehaviour
 			if (txts[1].text == inp.text)
 			{
 				plrRow.GetComponent<Image>().color = _HighlightedRowColor;
-				float YN = Mathf.Clamp01((float)i / Mathf.Max(1, _LeaderboardHolder.childCount - 1));
-				_LeaderboardHolder.GetComponentInParent<ScrollRect>().verticalNormalizedPosition = 1 - YN;
+				float rowPosition = Mathf.Clamp01((float)i / Mathf.Max(1, _LeaderboardHolder.childCount - 1));
+				_LeaderboardHolder.GetComponentInParent<ScrollRect>().verticalNormalizedPosition = 1 - rowPosition;
 				HighlightedRow = true;
 			}
 			else
@@ -320,8 +320,8 @@ public class HighscoreListGUI : MonoBehaviour
 			return;
 		}
 
-		string _NewLastName = GetComponentInChildren<InputField>().text;
-		_LastName = _NewLastName;
+		string newLastName = GetComponentInChildren<InputField>().text;
+		_LastName = newLastName;
 		PlayerPrefs.SetString("LastName", _LastName);
 		TrackingHandler.UpdateUser();
 		ScoreTracker score = FindObjectOfType<ScoreTracker>();
@@ -342,7 +342,7 @@ public class HighscoreListGUI : MonoBehaviour
 			GoogleAnalyticsHandler.GoogleAnalytics.LogEvent(new EventHitBuilder().
 					                                       SetEventCategory("Highscore").
 					                                       SetEventAction("Submit").
-					                                       SetEventLabel("Playername: " + _NewLastName));
+					                                       SetEventLabel("Playername: " + newLastName));
 		}
 
 		_SubmitButton.interactable = false;
@@ -368,9 +368,9 @@ public class HighscoreListGUI : MonoBehaviour
 
 		FindObjectOfType<BlurOptimized>().enabled = false;
 
-		LandingDetector LD = FindObjectOfType<LandingDetector>();
+		LandingDetector landingDetector = FindObjectOfType<LandingDetector>();
 
-		if(LD != null && LD.PlayerLanded)
+		if(landingDetector != null && landingDetector.PlayerLanded)
 		{
 			GameObject PostGame = GameObject.FindWithTag("PostGameCanvas");
 			PostGame.GetComponent<Canvas>().enabled = true;

@@ -268,7 +268,6 @@ public class AnimalSelectorGUI : MonoBehaviour
 			{
 				GameObject newF = Instantiate(f);
 				newF.name = "Representation_future";
-				AnimalRepresentationGUI fGui = newF.GetComponent<AnimalRepresentationGUI>();
 				newF.transform.SetParent(_AnimalHolder, false);
 				newF.transform.Translate(Vector3.right * k * Screen.width / 4);
 				_InstantiatedButtons[newF] = k * Screen.width / 4;

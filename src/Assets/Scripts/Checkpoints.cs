@@ -119,7 +119,7 @@ public class Checkpoints : MonoBehaviour {
 		}
 	}
 	
-	IEnumerator SutupPrefabForSuccess(AccuracyHandler.AccuracyLevels Accuracy){
+	IEnumerator SetupPrefabForSuccess(AccuracyHandler.AccuracyLevels Accuracy){
 		var notification = AccuracyHandler.GetAccuracyNotificationPrefab(Accuracy);
 		StartCoroutine(AsyncInstantiate(notification));
 		yield return new WaitForEndOfFrame();
@@ -132,16 +132,13 @@ public class Checkpoints : MonoBehaviour {
 	}
 
 	float CalculateAccuracy(){
-		var column = transform;
 		var playerYPosition = Player.transform.position.y;
-		var columnYPosition = column.transform.position.y;
+		var columnYPosition = transform.position.y;
 		return Mathf.Abs(playerYPosition - columnYPosition);
 	}
 	
 	float GetMaxDistanceFromCenter(){
-		var layCenter = GetComponent<BoxCollider2D>();
-		var layHalf = layCenter.bounds.size.y / 2f;
-		return layHalf;
+		return GetComponent<BoxCollider2D>().bounds.size.y / 2f;
 	}
 	
 	void OnTriggerEnter2D(Collider2D coll) {

@@ -30,9 +30,9 @@ public class Coin : MonoBehaviour {
 	void OnTriggerEnter2D(Collider2D coll) {
 		if(_ScoreTracker != null && coll.gameObject.tag == "Player" && _Enabled) {
 			_Enabled = false;
-			var teamSpirit = FindObjectOfType<CoinOwner>();
-			if(teamSpirit != null) {
-				teamSpirit.SendMessage("OnCoinCollected", SendMessageOptions.DontRequireReceiver);
+			var coinOwner = FindObjectOfType<CoinOwner>();
+			if(coinOwner != null) {
+				coinOwner.SendMessage("OnCoinCollected", SendMessageOptions.DontRequireReceiver);
 			}
 			
 			if(EnteredAudio) {

@@ -20,7 +20,7 @@ public class CoinSpawner : MonoBehaviour {
 	}
 	
 	private void SpawnCoins() {
-		var _SpawnHeight = 1.0f;
+		var spawnHeight = 1.0f;
 		
 	    var indexes = new List<int>();
 	    indexes.Add(Random.Range(-1, 2));
@@ -32,17 +32,17 @@ public class CoinSpawner : MonoBehaviour {
 	
 	        var spawnPos = Vector3.zero;
 	        spawnPos.x = indexes[indexes.Count - 1] * 10;
-	        spawnPos.y = transform.position.y - _SpawnHeight;
+	        spawnPos.y = transform.position.y - spawnHeight;
 	
 	        var coin = Instantiate(CoinPrefab, spawnPos, Quaternion.identity) as GameObject;
 	        coin.GetComponent<Coin>().CoinIndex = coinCount++;
 			
 			// Assign the animator controller
-			var coinAnimController = coin.GetComponent<Animator>();
-			coinAnimController.runtimeAnimatorController = this.CoinAnimController;
+			var coinAnimator = coin.GetComponent<Animator>();
+			coinAnimator.runtimeAnimatorController = this.CoinAnimController;
 			
 			Optimizer.subjects.Add(coin);
-	        _SpawnHeight += (Beat * 10f);
+	        spawnHeight += (Beat * 10f);
 	    }
 	}
 }

@@ -72,7 +72,6 @@ public class DecorGenerator : MonoBehaviour {
 	
 	GameObject GetRandomDecor() {
 		var i = Random.Range(0, Decors.Length);
-		var decor = Decors[i]; 
-		return decor;
+		return Decors[i];
 	}
 }

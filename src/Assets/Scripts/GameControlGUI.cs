@@ -45,13 +45,13 @@ public class GameControlGUI : MonoBehaviour {
 	
 	public void OnFacebookPostButtonPressed() {
 		if(!FB.IsInitialized) {
-			FB.Init(FBInitialzed);
+			FB.Init(FBInitialized);
 		} else {
-			FBInitialzed();
+			FBInitialized();
 		}
 	}
 	
-	void FBInitialzed() {
+	void FBInitialized() {
 		Debug.LogWarning("Init callback");
 		if(!FB.IsLoggedIn) {
 			FB.Login(string.Empty, FacebookLoginCallback);
@@ -79,7 +79,7 @@ public class GameControlGUI : MonoBehaviour {
 				string.Empty,
 				"https://www.facebook.com/examplestudiogames?fref=ts",
 				"Fall of Cutie",
-				string.Concat("I just finished a round in Fall of Cutie."),
+				"I just finished a round in Fall of Cutie.",
 				string.Concat("I got ", scr.CurrentScore, " score with the ", PlayerPrefs.GetString("LastAvatar"), "."),
 				"http://games.example/fallofcutie/facebook_images/face_" + PlayerPrefs.GetString("LastAvatar") + ".png",
 				string.Empty,

@@ -33,8 +33,8 @@ public class LandingDetector : MonoBehaviour
 
 			if (rb2d != null)
 			{
-				int IDVal = Mathf.Clamp(Mathf.RoundToInt(SoftLandingVelocity / rb2d.velocity.magnitude), 0, 2);
-				_ScoreTracker.AddSpecialPoints((rb2d.velocity.magnitude < SoftLandingVelocity ? 1 : -1) * _ScoreTracker.CurrentScore * IDVal, rb2d.velocity.magnitude < SoftLandingVelocity ? "Smooth :)" : "Ouch :(");
+				int landingFactor = Mathf.Clamp(Mathf.RoundToInt(SoftLandingVelocity / rb2d.velocity.magnitude), 0, 2);
+				_ScoreTracker.AddSpecialPoints((rb2d.velocity.magnitude < SoftLandingVelocity ? 1 : -1) * _ScoreTracker.CurrentScore * landingFactor, rb2d.velocity.magnitude < SoftLandingVelocity ? "Smooth :)" : "Ouch :(");
 			}
 
 			if (PostGameCanvasRef != null)
@@ -59,8 +59,8 @@ public class LandingDetector : MonoBehaviour
 
 			if(rb2d != null)
 			{
-				float IDVal = Mathf.Clamp(21f / rb2d.velocity.magnitude, 0, 2);
-				_ScoreTracker.AddSpecialPoints((rb2d.velocity.magnitude < 21f ? 1 : -1) * Mathf.RoundToInt(_ScoreTracker.CurrentScore * IDVal), rb2d.velocity.magnitude < 21f ? "Smooth :)" : "Ouch :(");
+				float landingFactor = Mathf.Clamp(21f / rb2d.velocity.magnitude, 0, 2);
+				_ScoreTracker.AddSpecialPoints((rb2d.velocity.magnitude < 21f ? 1 : -1) * Mathf.RoundToInt(_ScoreTracker.CurrentScore * landingFactor), rb2d.velocity.magnitude < 21f ? "Smooth :)" : "Ouch :(");
 				Camera.main.GetComponent<CameraController>().ShakeCamera(0.02f * rb2d.velocity.magnitude, 0.2f);
 			}
 

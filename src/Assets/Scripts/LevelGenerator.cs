@@ -119,15 +119,15 @@ public class LevelGenerator : MonoBehaviour
             {
                 GameObject block = BasicBlock[Random.Range(0, BasicBlock.Count)];
 
-                GameObject block_g = Instantiate(block, new Vector3(r * 10, NextLoc * -10, 0), Quaternion.identity) as GameObject;
-                block_g.transform.SetParent(ObstacleHolder);
+                GameObject newBlock = Instantiate(block, new Vector3(r * 10, NextLoc * -10, 0), Quaternion.identity) as GameObject;
+                newBlock.transform.SetParent(ObstacleHolder);
             }
 
             NextLoc += Beat*4;
 		}
 
-		GameObject gr = Instantiate(LandingPlatform, new Vector3(0, -LevelHeight * 100.5f - 6f, 50), Quaternion.identity) as GameObject;
-		gr.GetComponent<LandingDetector>().PostGameCanvasRef = PostGameCanvasRef;
+		GameObject platform = Instantiate(LandingPlatform, new Vector3(0, -LevelHeight * 100.5f - 6f, 50), Quaternion.identity) as GameObject;
+		platform.GetComponent<LandingDetector>().PostGameCanvasRef = PostGameCanvasRef;
 	}
 
 	public void SetHeightIndicatorColor()

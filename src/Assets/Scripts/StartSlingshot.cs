@@ -88,10 +88,10 @@ public class StartSlingshot : MonoBehaviour
                 pointer.position = Input.GetTouch(0).position;
             }
 
-            var raycastResults_Internal = new System.Collections.Generic.List<RaycastResult>();
-            EventSystemRef.RaycastAll(pointer, raycastResults_Internal);
+            var raycastResults = new System.Collections.Generic.List<RaycastResult>();
+            EventSystemRef.RaycastAll(pointer, raycastResults);
 
-            if (raycastResults_Internal.Count > 0)
+            if (raycastResults.Count > 0)
             {
                 return true;
             }

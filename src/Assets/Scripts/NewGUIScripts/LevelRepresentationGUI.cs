@@ -24,33 +24,33 @@ public class LevelRepresentationGUI : MonoBehaviour {
         _LoadCloak = GameObject.FindGameObjectWithTag("LoadCloak").GetComponent<Image>();
 
         LevelOwner levelOwner = FindObjectOfType<LevelOwner>();
-        bool IsAnimalOwned = levelOwner.IsLevelOwned(Level.Name);
+        bool isLevelOwned = levelOwner.IsLevelOwned(Level.Name);
 
-        _Button.onClick.AddListener(OnAnimalButtonPressed);
+        _Button.onClick.AddListener(OnLevelButtonPressed);
 
         UpdateColors();
 
-        _PriceHolder.gameObject.SetActive(!IsAnimalOwned && Level.Available);
+        _PriceHolder.gameObject.SetActive(!isLevelOwned && Level.Available);
 
-        var PriceText = _PriceHolder.GetChild(1).GetComponent<Text>();
-        PriceText.text = Level.Price.ToString();
+        var priceText = _PriceHolder.GetChild(1).GetComponent<Text>();
+        priceText.text = Level.Price.ToString();
 
         if (!Level.Available)
         {
             _PriceHolder.gameObject.SetActive(false);
-            PriceText.enabled = false;
+            priceText.enabled = false;
         }
     }
 
-    private void OnAnimalButtonPressed(){
+    private void OnLevelButtonPressed(){
 
         Canvas levelCanvas = GetComponentInParent<Canvas>();
         if (levelCanvas.enabled && _RepresentedLevel.Available)
         {
-            var avatarControler = FindObjectOfType<AvatarController>();
+            var avatarController = FindObjectOfType<AvatarController>();
             var levelOwner = FindObjectOfType<LevelOwner>();
 
-            if (avatarControler != null && levelOwner != null)
+            if (avatarController != null && levelOwner != null)
             {
                 if (levelOwner.IsLevelOwned(_RepresentedLevel.Name))
                 {

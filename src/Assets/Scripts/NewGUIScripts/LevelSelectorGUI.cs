@@ -13,7 +13,7 @@ public class LevelSelectorGUI : MonoBehaviour {
     // Use this for initialization
     void Start()
     {
-        InitAnimalRows(true);
+        InitLevelRows(true);
     }
 
 
@@ -22,35 +22,35 @@ public class LevelSelectorGUI : MonoBehaviour {
         print("LockLevelIcons " + locked);
         LevelRepresentationGUI[] levelIcons = GetComponentsInChildren<LevelRepresentationGUI>();
 
-        foreach (LevelRepresentationGUI animalIcon in levelIcons)
+        foreach (LevelRepresentationGUI levelIcon in levelIcons)
         {
-            animalIcon.GetComponent<Button>().interactable = !locked;
+            levelIcon.GetComponent<Button>().interactable = !locked;
         }
     }
 
-    public void InitAnimalRows(bool IgnoreAvatarState){
+    public void InitLevelRows(bool IgnoreAvatarState){
         if (_ClientArea.childCount > 0)
             return;
 
-        PlayableLevelList _PlayableLevelList = FindObjectOfType<PlayableLevelList>();
-        string[] queryResult = _PlayableLevelList.GetLevelNames();
+        PlayableLevelList playableLevelList = FindObjectOfType<PlayableLevelList>();
+        string[] queryResult = playableLevelList.GetLevelNames();
         for (int i = 0; i < queryResult.Length; i++)
         {
-            PlayableLevelList.Level originalLevel = _PlayableLevelList.GetLevelByName(queryResult[i]);
+            PlayableLevelList.Level originalLevel = playableLevelList.GetLevelByName(queryResult[i]);
             CreateButtonForIndex(originalLevel, i, i * Screen.width / 4);
         }
         OnScrollRectMoved(Vector2.zero);
     }
 
     private GameObject CreateButtonForIndex(PlayableLevelList.Level Level, int Index, float Offset){
-        var animalInstance = Instantiate(_LevelRepresentationPrefab);
-        animalInstance.name="Representation_"+Level.Name;
-        animalInstance.InitLevelRepresentation(Level);
-        animalInstance.transform.SetParent(_ClientArea, false);
+        var levelInstance = Instantiate(_LevelRepresentationPrefab);
+        levelInstance.name="Representation_"+Level.Name;
+        levelInstance.InitLevelRepresentation(Level);
+        levelInstance.transform.SetParent(_ClientArea, false);
 
-        animalInstance.transform.Translate(Vector3.right * Offset);
-        _InstantiatedButtons[animalInstance.gameObject] = Offset;
-        return animalInstance.gameObject;
+        levelInstance.transform.Translate(Vector3.right * Offset);
+        _InstantiatedButtons[levelInstance.gameObject] = Offset;
+        return levelInstance.gameObject;
     }
 
     public void OnScrollRectMoved(Vector2 Value){
