@@ -282,11 +282,11 @@ public class HighscoreListGUI : MonoBehaviour
 				
 				if(Value.Length > 0 && Value != _AutoCompleteSuggestion.text && _HighscoreList != null)
 				{
-					foreach (HighscoreElement il in _HighscoreList)
+					foreach (HighscoreElement element in _HighscoreList)
 					{
-						if(il.UserName.Length >= Value.Length && il.UserName.ToLower().Substring(0, Value.Length) == Value.ToLower())
+						if(element.UserName.Length >= Value.Length && element.UserName.ToLower().Substring(0, Value.Length) == Value.ToLower())
 						{
-							_AutoCompleteSuggestion.text = il.UserName;
+							_AutoCompleteSuggestion.text = element.UserName;
 							NameAvail = false;
 							break;
 						}
@@ -352,11 +352,11 @@ public class HighscoreListGUI : MonoBehaviour
 	{
 		Destroy(gameObject);
 
-		GameObject g = GameObject.FindWithTag("ScoreUI");
+		GameObject scoreUI = GameObject.FindWithTag("ScoreUI");
 
-		if (g != null)
+		if (scoreUI != null)
 		{
-            g.GetComponent<Canvas>().enabled = true;
+            scoreUI.GetComponent<Canvas>().enabled = true;
         }
 
 		PreGameUI preGameUI = FindObjectOfType<PreGameUI>();

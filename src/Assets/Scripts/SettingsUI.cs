@@ -104,9 +104,9 @@ public class SettingsUI : MonoBehaviour
         }
         else
         {
-            AnimalSelectorGUI Anim = FindObjectOfType<AnimalSelectorGUI>();
-            Anim.gameObject.SetActive(true);
-            Anim.GetComponent<Canvas>().enabled = true;
+            AnimalSelectorGUI animalSelector = FindObjectOfType<AnimalSelectorGUI>();
+            animalSelector.gameObject.SetActive(true);
+            animalSelector.GetComponent<Canvas>().enabled = true;
         }
 
 
